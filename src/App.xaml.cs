@@ -25,7 +25,7 @@ namespace GamePuzzleTiles
                     String sPZi = "PZ" + i.ToString();
                     // Task.Run keeps the await off the UI thread, so blocking on Result cannot
                     // deadlock it.
-                    string vPathUri = Task.Run(async () => await vFirebaseStorageHelper.GetFile(folderName: sPZi, filename: sPZi + ".png")).Result;
+                    string vPathUri = Task.Run(async () => await vFirebaseStorageHelper.GetFile(sFolder: sPZi, sFileName: sPZi + ".png")).Result;
                     App.vListPathUri.Add( vPathUri );
                 }
                     
