@@ -1,0 +1,166 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using GamePuzzleTiles;
+using Host;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+public class GameTests
+{
+    static readonly string sPictures = Path.GetFullPath("../../../../stubs/Pictures");
+    static readonly string[] arrNames = { "Imgbtn00", "Imgbtn01", "Imgbtn02", "Imgbtn10", "Imgbtn11", "Imgbtn12", "Imgbtn20", "Imgbtn21" };
+
+    static Phone Start(string root)
+    {
+        Environment.SetEnvironmentVariable("FIREBASE_STORAGE_ROOT", root);
+        return new Phone();
+    }
+
+    static MainPage Open(Phone phone, string puzzle)
+    {
+        phone.Show();
+        Assert.True(phone.Tap(phone.Controls.Single(c => (c as ImageButton)?.CommandParameter as string == puzzle)));
+        return (MainPage)phone.Navigation.CurrentPage;
+    }
+
+    static ImageButton Tile(MainPage page, string name) => page.FindByName<ImageButton>(name);
+
+    // The tiles' positions, in the order of arrNames.
+    static string Board(MainPage page) => string.Join(" ", arrNames.Select(n => Tile(page, n).CommandParameter));
+
+    static string Empty(MainPage page) =>
+        new[] { "0;0", "0;1", "0;2", "1;0", "1;1", "1;2", "2;0", "2;1", "2;2" }.Except(Board(page).Split(' ')).Single();
+
+    static bool NextTo(string a, string b)
+    {
+        int[] p = a.Split(';').Select(int.Parse).ToArray(), q = b.Split(';').Select(int.Parse).ToArray();
+        return Math.Abs(p[0] - q[0]) + Math.Abs(p[1] - q[1]) == 1;
+    }
+
+    [Fact]
+    public void StartListsTheCoversUpToTheFirstMissingOne()
+    {
+        var phone = Start(sPictures);
+        Assert.Equal("Select Puzzle.", phone.Navigation.CurrentPage.Title);
+        Assert.Contains("[4] ImageButton: PZ4  PZ4.png", phone.Show());
+
+        string root = Directory.CreateTempSubdirectory().FullName;
+        foreach (string n in new[] { "PZ1", "PZ2", "PZ4" })
+        {
+            Directory.CreateDirectory(Path.Combine(root, "APPRoot", n));
+            File.Copy(Path.Combine(sPictures, "APPRoot", n, n + ".png"), Path.Combine(root, "APPRoot", n, n + ".png"));
+        }
+        phone = Start(root);
+        phone.Show();
+        Assert.Equal(new object[] { "PZ1", "PZ2" }, phone.Controls.Select(c => ((ImageButton)c).CommandParameter));
+
+        phone = Start(Directory.CreateTempSubdirectory().FullName);
+        Assert.Null(((ContentPage)phone.Navigation.CurrentPage).Content);
+    }
+
+    [Fact]
+    public void TappingACoverOpensThatPuzzleShuffledAndEnabled()
+    {
+        var page = Open(Start(sPictures), "PZ2");
+
+        Assert.Equal("PZ2.png", Path.GetFileName(((UriImageSource)page.FindByName<ImageButton>("imgPuzzle").Source).Uri.LocalPath));
+        Assert.Equal(Enumerable.Range(2, 8).Select(k => "PZ2_" + k + ".png").ToArray(),
+            arrNames.Select(n => Path.GetFileName(((UriImageSource)Tile(page, n).Source).Uri.LocalPath)).OrderBy(f => f).ToArray());
+        Assert.NotEqual("0;0 0;1 0;2 1;0 1;1 1;2 2;0 2;1", Board(page));
+        Assert.True(page.FindByName<Grid>("myGridPuzzle").IsEnabled);
+        Assert.Equal("00", page.FindByName<Label>("lblPuzzle").Text);
+        Assert.Matches(@"^\d\d:\d\d$", page.FindByName<Label>("lblPuzzleTime").Text);
+    }
+
+    [Fact]
+    public void OnlyATileNextToTheEmptyCellSlidesAndIsCounted()
+    {
+        var phone = Start(sPictures);
+        var page = Open(phone, "PZ1");
+        string empty = Empty(page);
+        var far = arrNames.Select(n => Tile(page, n)).First(t => !NextTo((string)t.CommandParameter, empty));
+        var near = arrNames.Select(n => Tile(page, n)).First(t => NextTo((string)t.CommandParameter, empty));
+        string board = Board(page), nearFrom = (string)near.CommandParameter;
+
+        phone.Tap(far);
+        Assert.Equal(board, Board(page));
+        Assert.Equal("00", page.FindByName<Label>("lblPuzzle").Text);
+
+        phone.Tap(near);
+        Assert.Equal(empty, near.CommandParameter);
+        Assert.Equal(nearFrom, Empty(page));
+        Assert.Equal("1", page.FindByName<Label>("lblPuzzle").Text);
+    }
+
+    [Fact]
+    public void RestartCancelKeepsTheBoardAndStartShufflesANewGame()
+    {
+        var phone = Start(sPictures);
+        var page = Open(phone, "PZ3");
+        phone.Tap(arrNames.Select(n => Tile(page, n)).First(t => NextTo((string)t.CommandParameter, Empty(page))));
+        string board = Board(page);
+        var start = page.FindByName<Button>("btnRestart");
+
+        phone.Tap(start);
+        Assert.Equal("Start", phone.Alert.Accept);
+        phone.Answer("Cancel");
+        Assert.Equal(board, Board(page));
+        Assert.Equal("1", page.FindByName<Label>("lblPuzzle").Text);
+
+        phone.Tap(start);
+        phone.Answer("Start");
+        Assert.Equal("00", page.FindByName<Label>("lblPuzzle").Text);
+        Assert.True(page.FindByName<Grid>("myGridPuzzle").IsEnabled);
+        Assert.NotEqual("0;0 0;1 0;2 1;0 1;1 1;2 2;0 2;1", Board(page));
+    }
+
+    [Fact]
+    public void TheInterstitialAdIsShownOnceMoreThanThirtyMovesAreMade()
+    {
+        var phone = Start(sPictures);
+        var page = Open(phone, "PZ4");
+        // A tile whose home is not the empty cell: sliding it there and back never solves the board.
+        var tile = arrNames.Select(n => Tile(page, n)).First(t => NextTo((string)t.CommandParameter, Empty(page))
+            && t != Tile(page, "Imgbtn" + Empty(page).Replace(";", "")));
+        var screen = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(screen);
+        for (int i = 0; i < 32; i++)
+            Assert.True(phone.Tap(tile));
+        Console.SetOut(console);
+
+        Assert.Single(screen.ToString().Split('\n'), l => l.Contains("full-screen ad"));
+        Assert.Equal("32", page.FindByName<Label>("lblPuzzle").Text);
+    }
+
+    [Fact]
+    public void BackReturnsFromAPuzzleToTheCovers()
+    {
+        var phone = Start(sPictures);
+        Open(phone, "PZ2");
+
+        phone.Back();
+
+        Assert.IsType<PagePictures>(phone.Navigation.CurrentPage);
+        Assert.Equal(1, phone.Navigation.StackDepth);
+    }
+
+    [Fact]
+    public void ExitEndsTheProgram()
+    {
+        var host = Process.Start(new ProcessStartInfo("mono", Path.GetFullPath("../../../../stubs/Host/bin/Debug/net461/Host.exe"))
+        {
+            RedirectStandardInput = true, Environment = { ["FIREBASE_STORAGE_ROOT"] = sPictures }
+        });
+        host.StandardInput.WriteLine("1");
+        host.StandardInput.WriteLine("12");
+
+        bool exited = host.WaitForExit(30000);
+        if (!exited)
+            host.Kill();
+        Assert.True(exited);
+    }
+}
