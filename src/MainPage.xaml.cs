@@ -108,6 +108,7 @@ namespace GamePuzzleTiles
 
         private void PbReset_Clicked(object sender, EventArgs e)
         {
+            FnInitPUZZLE();
         }
 
         private void FnInitPUZZLE(bool bRundomPICTURE = false)
@@ -232,12 +233,16 @@ namespace GamePuzzleTiles
 
             // rundom list of img PUZZLES
             Random rdnmb = new Random(DateTime.Now.Second);
-            for (int iLoop = 0; iLoop < 20; iLoop++)
+            for (int iLoop = 0; iLoop < 21; iLoop++)
             {
-                // Each pass picks a random button and moves it into the empty cell.
-                int _ind = rdnmb.Next(0, 7);
-                // Shuffle moves skip the adjacency check and are not counted as user moves. They
-                // still advance the ad counter and refresh the clock.
+                // Each pass picks random buttons until one is next to the empty cell and slides it
+                // there; an odd count of slides never ends on the solved board.
+                int _ind;
+                do
+                    _ind = rdnmb.Next(0, 8);
+                while (!_CanMove(imgbtnS[_ind].CommandParameter.ToString(), Convert.ToInt32(arrEmpty[0]), Convert.ToInt32(arrEmpty[1])));
+                // Shuffle slides are not counted as user moves. They still advance the ad counter
+                // and refresh the clock.
                 this._MoveBLOCK(ref imgbtnS[_ind], true);
             }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -31,8 +32,12 @@ public class GameTests
     // The tiles' positions, in the order of arrNames.
     static string Board(MainPage page) => string.Join(" ", arrNames.Select(n => Tile(page, n).CommandParameter));
 
-    static string Empty(MainPage page) =>
-        new[] { "0;0", "0;1", "0;2", "1;0", "1;1", "1;2", "2;0", "2;1", "2;2" }.Except(Board(page).Split(' ')).Single();
+    const string sSolved = "0;0 0;1 0;2 1;0 1;1 1;2 2;0 2;1";
+
+    static string Empty(string board) =>
+        new[] { "0;0", "0;1", "0;2", "1;0", "1;1", "1;2", "2;0", "2;1", "2;2" }.Except(board.Split(' ')).Single();
+
+    static string Empty(MainPage page) => Empty(Board(page));
 
     static bool NextTo(string a, string b)
     {
@@ -69,10 +74,69 @@ public class GameTests
         Assert.Equal("PZ2.png", Path.GetFileName(((UriImageSource)page.FindByName<ImageButton>("imgPuzzle").Source).Uri.LocalPath));
         Assert.Equal(Enumerable.Range(2, 8).Select(k => "PZ2_" + k + ".png").ToArray(),
             arrNames.Select(n => Path.GetFileName(((UriImageSource)Tile(page, n).Source).Uri.LocalPath)).OrderBy(f => f).ToArray());
-        Assert.NotEqual("0;0 0;1 0;2 1;0 1;1 1;2 2;0 2;1", Board(page));
+        Assert.NotEqual(sSolved, Board(page));
         Assert.True(page.FindByName<Grid>("myGridPuzzle").IsEnabled);
         Assert.Equal("00", page.FindByName<Label>("lblPuzzle").Text);
         Assert.Matches(@"^\d\d:\d\d$", page.FindByName<Label>("lblPuzzleTime").Text);
+    }
+
+    // The fewest taps (indexes into arrNames) from the board to the solved one, by breadth-first search.
+    static List<int> Solve(string board)
+    {
+        var from = new Dictionary<string, (string, int)> { [board] = (null, -1) };
+        var queue = new Queue<string>(new[] { board });
+        while (!from.ContainsKey(sSolved))
+        {
+            string current = queue.Dequeue();
+            string[] positions = current.Split(' ');
+            for (int i = 0; i < positions.Length; i++)
+                if (NextTo(positions[i], Empty(current)))
+                {
+                    string[] next = (string[])positions.Clone();
+                    next[i] = Empty(current);
+                    if (from.TryAdd(string.Join(" ", next), (current, i)))
+                        queue.Enqueue(string.Join(" ", next));
+                }
+        }
+        var taps = new List<int>();
+        for (string b = sSolved; b != board; b = from[b].Item1)
+            taps.Insert(0, from[b].Item2);
+        return taps;
+    }
+
+    [Fact]
+    public void ANewGameIsNeverSolvedAndIsPlayedByTapsToGameOver()
+    {
+        var phone = Start(sPictures);
+        var page = Open(phone, "PZ1");
+
+        List<int> taps = Solve(Board(page));
+        // Each slide swaps the empty cell with a tile, so every way to the solved board has the
+        // odd length of the shuffle: the board is not solved, whatever the shuffle drew.
+        Assert.Equal(1, taps.Count % 2);
+        foreach (int i in taps)
+            Assert.True(phone.Tap(Tile(page, arrNames[i])));
+
+        Assert.Equal("Game over", phone.Alert.Title);
+        Assert.StartsWith("Number of shots: " + taps.Count + " / duration: ", phone.Alert.Message);
+        phone.Answer("OK");
+        Assert.All(arrNames, n => Assert.False(phone.Tap(Tile(page, n))));
+    }
+
+    [Fact]
+    public void TappingTheCoverPutsTheBoardInOrderUntilStart()
+    {
+        var phone = Start(sPictures);
+        var page = Open(phone, "PZ2");
+
+        Assert.True(phone.Tap(page.FindByName<ImageButton>("imgPuzzle")));
+        Assert.Equal(sSolved, Board(page));
+        Assert.Equal("Prêt ...", page.FindByName<Label>("lblPuzzle").Text);
+        Assert.False(phone.Tap(Tile(page, "Imgbtn21")));
+
+        phone.Tap(page.FindByName<Button>("btnRestart"));
+        phone.Answer("Start");
+        Assert.True(phone.Tap(arrNames.Select(n => Tile(page, n)).First(t => NextTo((string)t.CommandParameter, Empty(page)))));
     }
 
     [Fact]
@@ -114,7 +178,7 @@ public class GameTests
         phone.Answer("Start");
         Assert.Equal("00", page.FindByName<Label>("lblPuzzle").Text);
         Assert.True(page.FindByName<Grid>("myGridPuzzle").IsEnabled);
-        Assert.NotEqual("0;0 0;1 0;2 1;0 1;1 1;2 2;0 2;1", Board(page));
+        Assert.NotEqual(sSolved, Board(page));
     }
 
     [Fact]
