@@ -1,6 +1,7 @@
 // Stand-in for the phone's screen and finger: it starts the real App on the platform stand-ins,
 // prints the current page and its alert, and taps, answers and goes back as the user asks.
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Text;
 using GamePuzzleTiles;
@@ -92,7 +93,7 @@ namespace Host
             Draw(page, screen);
             if (Alert != null)
                 screen.AppendLine("!! " + Alert.Title + ": " + Alert.Message + "   [" +
-                    string.Join("] [", new[] { Alert.Accept, Alert.Cancel }).Replace("[] ", "") + "]");
+                    string.Join("] [", new[] { Alert.Accept, Alert.Cancel }.Where(b => b != null)) + "]");
             return screen.ToString();
         }
 
