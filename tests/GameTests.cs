@@ -6,7 +6,6 @@ using System.Linq;
 using GamePuzzleTiles;
 using Host;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xunit;
 
 public class GameTests
