@@ -88,11 +88,12 @@ public class GameTests
         {
             string current = queue.Dequeue();
             string[] positions = current.Split(' ');
+            string empty = Empty(current);
             for (int i = 0; i < positions.Length; i++)
-                if (NextTo(positions[i], Empty(current)))
+                if (NextTo(positions[i], empty))
                 {
                     string[] next = (string[])positions.Clone();
-                    next[i] = Empty(current);
+                    next[i] = empty;
                     if (from.TryAdd(string.Join(" ", next), (current, i)))
                         queue.Enqueue(string.Join(" ", next));
                 }

@@ -99,7 +99,8 @@ namespace Host
 
         private void Draw(Element element, StringBuilder screen)
         {
-            string mark = element is VisualElement v && Blocked(v) != null ? "   (" + Blocked(v) + ")" : "";
+            string blocked = element is VisualElement v ? Blocked(v) : null;
+            string mark = blocked != null ? "   (" + blocked + ")" : "";
             if (element is Label label)
                 screen.AppendLine("Label: " + label.Text);
             else if (element is AdBanner)
