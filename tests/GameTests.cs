@@ -28,8 +28,12 @@ public class GameTests
 
     static ImageButton Tile(MainPage page, string name) => page.FindByName<ImageButton>(name);
 
+    static IEnumerable<ImageButton> Tiles(MainPage page) => arrNames.Select(n => Tile(page, n));
+
+    static ImageButton NextToEmpty(MainPage page) => Tiles(page).First(t => NextTo((string)t.CommandParameter, Empty(page)));
+
     // The tiles' positions, in the order of arrNames.
-    static string Board(MainPage page) => string.Join(" ", arrNames.Select(n => Tile(page, n).CommandParameter));
+    static string Board(MainPage page) => string.Join(" ", Tiles(page).Select(t => t.CommandParameter));
 
     const string sSolved = "0;0 0;1 0;2 1;0 1;1 1;2 2;0 2;1";
 
@@ -72,7 +76,7 @@ public class GameTests
 
         Assert.Equal("PZ2.png", Path.GetFileName(((UriImageSource)page.FindByName<ImageButton>("imgPuzzle").Source).Uri.LocalPath));
         Assert.Equal(Enumerable.Range(2, 8).Select(k => "PZ2_" + k + ".png").ToArray(),
-            arrNames.Select(n => Path.GetFileName(((UriImageSource)Tile(page, n).Source).Uri.LocalPath)).OrderBy(f => f).ToArray());
+            Tiles(page).Select(t => Path.GetFileName(((UriImageSource)t.Source).Uri.LocalPath)).OrderBy(f => f).ToArray());
         Assert.NotEqual(sSolved, Board(page));
         Assert.True(page.FindByName<Grid>("myGridPuzzle").IsEnabled);
         Assert.Equal("00", page.FindByName<Label>("lblPuzzle").Text);
@@ -136,7 +140,7 @@ public class GameTests
 
         phone.Tap(page.FindByName<Button>("btnRestart"));
         phone.Answer("Start");
-        Assert.True(phone.Tap(arrNames.Select(n => Tile(page, n)).First(t => NextTo((string)t.CommandParameter, Empty(page)))));
+        Assert.True(phone.Tap(NextToEmpty(page)));
     }
 
     [Fact]
@@ -145,8 +149,8 @@ public class GameTests
         var phone = Start(sPictures);
         var page = Open(phone, "PZ1");
         string empty = Empty(page);
-        var far = arrNames.Select(n => Tile(page, n)).First(t => !NextTo((string)t.CommandParameter, empty));
-        var near = arrNames.Select(n => Tile(page, n)).First(t => NextTo((string)t.CommandParameter, empty));
+        var far = Tiles(page).First(t => !NextTo((string)t.CommandParameter, empty));
+        var near = NextToEmpty(page);
         string board = Board(page), nearFrom = (string)near.CommandParameter;
 
         phone.Tap(far);
@@ -164,7 +168,7 @@ public class GameTests
     {
         var phone = Start(sPictures);
         var page = Open(phone, "PZ3");
-        phone.Tap(arrNames.Select(n => Tile(page, n)).First(t => NextTo((string)t.CommandParameter, Empty(page))));
+        phone.Tap(NextToEmpty(page));
         string board = Board(page);
         var start = page.FindByName<Button>("btnRestart");
 
@@ -187,7 +191,7 @@ public class GameTests
         var phone = Start(sPictures);
         var page = Open(phone, "PZ4");
         // A tile whose home is not the empty cell: sliding it there and back never solves the board.
-        var tile = arrNames.Select(n => Tile(page, n)).First(t => NextTo((string)t.CommandParameter, Empty(page))
+        var tile = Tiles(page).First(t => NextTo((string)t.CommandParameter, Empty(page))
             && t != Tile(page, "Imgbtn" + Empty(page).Replace(";", "")));
         var screen = new StringWriter();
         var console = Console.Out;

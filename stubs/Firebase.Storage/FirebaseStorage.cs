@@ -31,6 +31,8 @@ namespace Firebase.Storage
 
         private string FullPath => Path.Combine(Environment.GetEnvironmentVariable("FIREBASE_STORAGE_ROOT"), sPath);
 
+        private string ExistingPath => File.Exists(FullPath) ? FullPath : throw new FileNotFoundException("Object not found: " + sPath);
+
         public FirebaseStorageReference Child(string name)
         {
             return new FirebaseStorageReference(sPath + "/" + name);
@@ -46,16 +48,12 @@ namespace Firebase.Storage
 
         public Task<string> GetDownloadUrlAsync()
         {
-            if (!File.Exists(FullPath))
-                throw new FileNotFoundException("Object not found: " + sPath);
-            return Task.FromResult(new Uri(FullPath).AbsoluteUri);
+            return Task.FromResult(new Uri(ExistingPath).AbsoluteUri);
         }
 
         public Task DeleteAsync()
         {
-            if (!File.Exists(FullPath))
-                throw new FileNotFoundException("Object not found: " + sPath);
-            File.Delete(FullPath);
+            File.Delete(ExistingPath);
             return Task.CompletedTask;
         }
     }
