@@ -105,7 +105,14 @@ namespace GamePuzzleTiles
         {
             // The name set in CommandParameter above is passed to the game page.
             string vImageName = ((ImageButton)sender).CommandParameter.ToString();
-            await Navigation.PushAsync(new MainPage(vImageName));
+            // A tile whose link cannot be fetched leaves the covers shown, as a missing cover
+            // ends the list in App.
+            try
+            {
+                await Navigation.PushAsync(new MainPage(vImageName));
+            }
+            catch (Exception)
+            {}
         }
     }
 }

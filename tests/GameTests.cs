@@ -64,6 +64,9 @@ public class GameTests
         phone = Start(root);
         phone.Show();
         Assert.Equal(new object[] { "PZ1", "PZ2" }, phone.Controls.Select(c => ((ImageButton)c).CommandParameter));
+        // This root holds no tiles: a cover whose tiles cannot be fetched leaves the covers shown.
+        Assert.True(phone.Tap(phone.Controls[0]));
+        Assert.IsType<PagePictures>(phone.Navigation.CurrentPage);
 
         phone = Start(Directory.CreateTempSubdirectory().FullName);
         Assert.Null(((ContentPage)phone.Navigation.CurrentPage).Content);
