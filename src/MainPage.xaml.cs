@@ -49,27 +49,17 @@ namespace GamePuzzleTiles
 
             // Each download is awaited synchronously, so the constructor waits for all eight files
             // to arrive before the page can finish building.
-            var t1 = Task.Run(async () => { return await App.vFirebaseStorageHelper.GetFile(sPrefixPic, sPrefixPic + "_9.png"); }).Result;
-            var t2 = Task.Run(async () => { return await App.vFirebaseStorageHelper.GetFile(sPrefixPic, sPrefixPic + "_8.png"); }).Result;
-            var t3 = Task.Run(async () => { return await App.vFirebaseStorageHelper.GetFile(sPrefixPic, sPrefixPic + "_7.png"); }).Result;
-            var t4 = Task.Run(async () => { return await App.vFirebaseStorageHelper.GetFile(sPrefixPic, sPrefixPic + "_6.png"); }).Result;
-            var t5 = Task.Run(async () => { return await App.vFirebaseStorageHelper.GetFile(sPrefixPic, sPrefixPic + "_5.png"); }).Result;
-            var t6 = Task.Run(async () => { return await App.vFirebaseStorageHelper.GetFile(sPrefixPic, sPrefixPic + "_4.png"); }).Result;
-            var t7 = Task.Run(async () => { return await App.vFirebaseStorageHelper.GetFile(sPrefixPic, sPrefixPic + "_3.png"); }).Result;
-            var t8 = Task.Run(async () => { return await App.vFirebaseStorageHelper.GetFile(sPrefixPic, sPrefixPic + "_2.png"); }).Result;
-
-
             // The list order is fixed: the "_9" file sits at index 0 and the "_2" file at index 7.
             // _InitPICTURE reads these indexes by position, so changing this order reshuffles the
             // solved picture.
-            vListPathPZi.Add(t1);
-            vListPathPZi.Add(t2);
-            vListPathPZi.Add(t3);
-            vListPathPZi.Add(t4);
-            vListPathPZi.Add(t5);
-            vListPathPZi.Add(t6);
-            vListPathPZi.Add(t7);
-            vListPathPZi.Add(t8);
+            vListPathPZi.Add(Task.Run(async () => { return await App.vFirebaseStorageHelper.GetFile(sPrefixPic, sPrefixPic + "_9.png"); }).Result);
+            vListPathPZi.Add(Task.Run(async () => { return await App.vFirebaseStorageHelper.GetFile(sPrefixPic, sPrefixPic + "_8.png"); }).Result);
+            vListPathPZi.Add(Task.Run(async () => { return await App.vFirebaseStorageHelper.GetFile(sPrefixPic, sPrefixPic + "_7.png"); }).Result);
+            vListPathPZi.Add(Task.Run(async () => { return await App.vFirebaseStorageHelper.GetFile(sPrefixPic, sPrefixPic + "_6.png"); }).Result);
+            vListPathPZi.Add(Task.Run(async () => { return await App.vFirebaseStorageHelper.GetFile(sPrefixPic, sPrefixPic + "_5.png"); }).Result);
+            vListPathPZi.Add(Task.Run(async () => { return await App.vFirebaseStorageHelper.GetFile(sPrefixPic, sPrefixPic + "_4.png"); }).Result);
+            vListPathPZi.Add(Task.Run(async () => { return await App.vFirebaseStorageHelper.GetFile(sPrefixPic, sPrefixPic + "_3.png"); }).Result);
+            vListPathPZi.Add(Task.Run(async () => { return await App.vFirebaseStorageHelper.GetFile(sPrefixPic, sPrefixPic + "_2.png"); }).Result);
 
             #endregion
 
@@ -99,7 +89,7 @@ namespace GamePuzzleTiles
                 string _score = dt.Subtract(dtSpanStart).Duration().ToString();
 
                 this.DisplayAlert("Game over", "Number of shots: " + iNbUserMOVE.ToString() +
-                    " / duration: " + _score.ToString(), "OK");
+                    " / duration: " + _score, "OK");
                 this.myGridPuzzle.IsEnabled = false;
             }
 
