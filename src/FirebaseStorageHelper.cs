@@ -20,23 +20,19 @@ namespace GamePuzzleTiles
         {
             // Every object sits under APPRoot/sFolder/sFileName, so upload, link and delete must
             // get the same folder and name to reach one file.
-            var task = await firebaseStorage
+            // PutAsync resolves to the uploaded file's download URL, returned here.
+            return await firebaseStorage
             .Child(sAPPRoot + "/" + sFolder)
             .Child(sFileName)
             .PutAsync(fileStream);
-
-            // PutAsync resolves to the uploaded file's download URL, returned here.
-            return (task);
         }
 
         public async Task<string> GetFile(string sFolder, string sFileName)
         {
-            var sFileURL = await firebaseStorage
+            return await firebaseStorage
             .Child(sAPPRoot + "/" + sFolder)
             .Child(sFileName)
             .GetDownloadUrlAsync();
-
-            return (sFileURL);
         }
 
 
